@@ -18,7 +18,7 @@ namespace BPTestServer.Models {
         }
 
         public override void Update(double time) {
-            // Picks the newest update not later than time; older pending ones stay queued and are
+            // Picks the newest update not later than time; older pending ones are dropped with it and
             // never applied once a newer one is consumed.
             var update = Updates.Where(x => x.Item1 <= time).ToList().OrderBy(x => x.Item1).LastOrDefault();
             if (update != null) {
@@ -27,9 +27,9 @@ namespace BPTestServer.Models {
                 this.SensorID = update.Item2.SensorID;
                 this.BodyRot = update.Item2.BodyRot;
                 this.HeadRot = update.Item2.HeadRot;
-                // Removing the applied update means a later call with the same time does nothing
-                // until a newer update is due.
-                this.Updates.Remove(update);
+                // Removing the applied update and the older ones means a later call with the same
+                // time does nothing until a newer update is due.
+                this.Updates.RemoveAll(x => x.Item1 <= update.Item1);
                 // A unit only becomes valid once at least one update has been applied.
                 this.Valid = true;
             }
