@@ -21,7 +21,7 @@ namespace BPTestServer.Helper {
                     // The first row for an ID creates the unit with its initial state; every later
                     // row becomes a queued update.
                     if (units.Keys.Contains(id)) {
-                        ((units[id] as StaticUnit)).AddUpdate(ParseUpdate(line));
+                        (units[id] as StaticUnit).AddUpdate(ParseUpdate(line));
                     }
                     else {
                         units.Add(id, ParseNewItem(line));
@@ -34,7 +34,7 @@ namespace BPTestServer.Helper {
         public static int GetID(string line) {
             // A non-numeric first column aborts the whole load instead of skipping the row.
             if (!int.TryParse(line.Split(",")[0], out int id)) {
-                throw (new Exception($"Unable to parse object ID. Aborting..."));
+                throw new Exception("Unable to parse object ID. Aborting...");
             }
             else
                 return id;
