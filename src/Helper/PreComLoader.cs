@@ -43,25 +43,20 @@ namespace BPTestServer.Helper {
         public static StaticUpdate ParseUpdate(string line) {
             StaticUpdate update = new StaticUpdate();
 
-
-
             // Columns: 0 ID, 1 time, 2-4 position, 5-7 body rotation, 8-10 head rotation, 13 type,
             // 14 sensor.
             string[] sline = line.Split(",");
-            
-                // Invariant culture keeps "1.5" parsing the same regardless of the machine's
-                // locale.
-                update.Position = new Vector3(float.Parse(sline[2], CultureInfo.InvariantCulture), float.Parse(sline[3], CultureInfo.InvariantCulture), float.Parse(sline[4], CultureInfo.InvariantCulture));
-                update.BodyRot = new Vector3(float.Parse(sline[5], CultureInfo.InvariantCulture), float.Parse(sline[6], CultureInfo.InvariantCulture), float.Parse(sline[7], CultureInfo.InvariantCulture));
-                update.HeadRot = new Vector3(float.Parse(sline[8], CultureInfo.InvariantCulture), float.Parse(sline[9], CultureInfo.InvariantCulture), float.Parse(sline[10], CultureInfo.InvariantCulture));
 
-                update.Timestamp = double.Parse(sline[1], CultureInfo.InvariantCulture);
+            // Invariant culture keeps "1.5" parsing the same regardless of the machine's
+            // locale.
+            update.Position = new Vector3(float.Parse(sline[2], CultureInfo.InvariantCulture), float.Parse(sline[3], CultureInfo.InvariantCulture), float.Parse(sline[4], CultureInfo.InvariantCulture));
+            update.BodyRot = new Vector3(float.Parse(sline[5], CultureInfo.InvariantCulture), float.Parse(sline[6], CultureInfo.InvariantCulture), float.Parse(sline[7], CultureInfo.InvariantCulture));
+            update.HeadRot = new Vector3(float.Parse(sline[8], CultureInfo.InvariantCulture), float.Parse(sline[9], CultureInfo.InvariantCulture), float.Parse(sline[10], CultureInfo.InvariantCulture));
 
-                // Type ID is read only for the first row, so a later row cannot change it.
-                update.SensorID = int.Parse(sline[14], CultureInfo.InvariantCulture);
-            
+            update.Timestamp = double.Parse(sline[1], CultureInfo.InvariantCulture);
 
-            
+            // Type ID is read only for the first row, so a later row cannot change it.
+            update.SensorID = int.Parse(sline[14], CultureInfo.InvariantCulture);
 
             return update;
         }
