@@ -20,7 +20,7 @@ namespace BPTestServer.Models {
         public override void Update(double time) {
             // Picks the newest update not later than time; older pending ones are dropped with it and
             // never applied once a newer one is consumed.
-            var update = Updates.Where(x => x.Item1 <= time).ToList().OrderBy(x => x.Item1).LastOrDefault();
+            var update = Updates.Where(x => x.Item1 <= time).OrderBy(x => x.Item1).LastOrDefault();
             if (update != null) {
                 this.Position = update.Item2.Position;
                 this.Timestamp = update.Item2.Timestamp;
@@ -66,7 +66,7 @@ namespace BPTestServer.Models {
         }
 
         public void AddUpdate(StaticUpdate update) {
-            Updates.Add(Tuple.Create<double, StaticUpdate>(update.Timestamp, update));
+            Updates.Add(Tuple.Create(update.Timestamp, update));
         }
     }
 }
